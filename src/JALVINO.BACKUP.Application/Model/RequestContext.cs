@@ -1,6 +1,6 @@
 using System;
 
-namespace JALVINO.BACKUP.Application
+namespace JALVINO.BACKUP.Application.Models
 {
     /// <summary>
     /// 数据库操作上下文
