@@ -39,7 +39,7 @@ sealed class Connection(TcpClient client)
                     {
                         case 0x12: Prelogin(); break;
                         case 0x10: Login(body); break;
-                        case 0x01: Execute(Encoding.Unicode.GetString(body, Headers(body), body.Length - Headers(body)), new List<(string, object)>(), false); break;
+                        case 0x01: Execute(Encoding.Unicode.GetString(body[Headers(body)..]), new List<(string, object)>(), false); break;
                         case 0x03: Rpc(body); break;
                         case 0x0E: Transaction(BitConverter.ToUInt16(body, Headers(body))); Done(0xFD, 0, 0, 0); break;
                     }

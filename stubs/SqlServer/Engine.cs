@@ -1,5 +1,4 @@
 // Part of the SQL Server stand-in: runs the T-SQL that the project sends on a SQLite database.
-using System.Globalization;
 using System.Text.RegularExpressions;
 using Microsoft.Data.Sqlite;
 
