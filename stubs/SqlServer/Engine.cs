@@ -32,9 +32,8 @@ sealed class Engine(SqliteConnection db)
         text = Regex.Replace(text, @"\bgetdate\s*\(\s*\)", "strftime('%Y-%m-%d %H:%M:%f','now','localtime')", i);
         text = Regex.Replace(text, @"\bdelete\s+(?!from\b)", "delete from ", i);
         text = Regex.Replace(text, @"(?<![\w'])N'", "'");
-        string names = string.Join(",", Directory.GetFiles(Database.Folder, "*.db")
-            .Select(file => $"('{Path.GetFileNameWithoutExtension(file).Replace("'", "''")}')"));
-        return Regex.Replace(text, @"\bsys\.databases\b", $"(select column1 as name from (values {names}))", i);
+        return Regex.Replace(text, @"\bsys\.databases\b", match => "(select column1 as name from (values " + string.Join(",", Directory.GetFiles(Database.Folder, "*.db")
+            .Select(file => $"('{Path.GetFileNameWithoutExtension(file).Replace("'", "''")}')")) + "))", i);
     }
 
     string Word(int i) => i < tokens.Count ? tokens[i].Value.ToLowerInvariant() : "";
