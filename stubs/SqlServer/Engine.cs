@@ -32,6 +32,7 @@ sealed class Engine(SqliteConnection db)
         text = Regex.Replace(text, @"\bgetdate\s*\(\s*\)", "strftime('%Y-%m-%d %H:%M:%f','now','localtime')", i);
         text = Regex.Replace(text, @"\bdelete\s+(?!from\b)", "delete from ", i);
         text = Regex.Replace(text, @"(?<![\w'])N'", "'");
+        text = Regex.Replace(text, @"\bsys\.tables\b", "(select name from sqlite_master where type='table')", i);
         return Regex.Replace(text, @"\bsys\.databases\b", match => "(select column1 as name from (values " + string.Join(",", Directory.GetFiles(Database.Folder, "*.db")
             .Select(file => $"('{Path.GetFileNameWithoutExtension(file).Replace("'", "''")}')")) + "))", i);
     }

@@ -133,14 +133,14 @@ public sealed class BackupTests(Backend backend) : IClassFixture<Backend>
     }
 
     [Fact]
-    public void AddSetting_refuses_bad_ids_and_removes_an_id_that_exists()
+    public void AddSetting_refuses_bad_ids_and_keeps_an_id_that_exists()
     {
         Assert.Contains("客户ID", backend.Post($"AddSetting?path={Backend.Script}", new { sys_var_id = "" }).GetProperty("message").GetString());
         Assert.Contains("客户ID需要以ey,wt,ew,es开头", backend.Post($"AddSetting?path={Backend.Script}", new { sys_var_id = "ab1" }).GetProperty("message").GetString());
         Assert.True(backend.Post($"AddSetting?path={Backend.Script}", new { sys_var_id = "wt2" }).GetProperty("data").GetBoolean());
         Assert.Equal(11, backend.Rows("select name from sqlite_master", "wt2").Count);
-        backend.Post($"AddSetting?path={Backend.Script}", new { sys_var_id = "wt2" });
-        Assert.Empty(backend.Rows("select * from t_sys_system where sys_var_id='wt2'", "BKESHOP"));
+        Assert.True(backend.Post($"AddSetting?path={Backend.Script}", new { sys_var_id = "wt2" }).GetProperty("data").GetBoolean());
+        Assert.Single(backend.Rows("select * from t_sys_system where sys_var_id='wt2'", "BKESHOP"));
     }
 
     [Fact]

@@ -936,7 +936,7 @@ update t_rm_vip_info set change_amt=isnull(change_amt,0)-@change_amt,modify_date
             string sqlText = @"
 if exists(select 1 from t_sys_system where sys_var_id=@sys_var_id)
 begin
-    delete t_sys_system where sys_var_id=@sys_var_id
+    update t_sys_system set sys_var_value=@sys_var_value where sys_var_id=@sys_var_id
 end
 else
 begin
