@@ -18,22 +18,22 @@ namespace JALVINO.BACKUP.Application
         }
 
         private static string _defaultConnectString = "";
-        private static string _defaultConnetTimeout = System.Configuration.ConfigurationManager.AppSettings["ConnectTimeOut"].ToString();
+        private static string _defaultConnectTimeout = System.Configuration.ConfigurationManager.AppSettings["ConnectTimeOut"].ToString();
         private static string ConnectString
         {
             get
             {
-                _defaultConnectString = Encoding.ASCII.GetString(System.Convert.FromBase64String(
+                _defaultConnectString = Encoding.ASCII.GetString(Convert.FromBase64String(
                     System.Configuration.ConfigurationManager.ConnectionStrings["issESHOP5"].ConnectionString));
                 if (!_defaultConnectString.Contains("Connect Timeout"))
                 {
                     if (_defaultConnectString.Substring(_defaultConnectString.Length - 1) == ";")
                     {
-                        _defaultConnectString += _defaultConnetTimeout;
+                        _defaultConnectString += _defaultConnectTimeout;
                     }
                     else
                     {
-                        _defaultConnectString = _defaultConnectString + ";" + _defaultConnetTimeout;
+                        _defaultConnectString = _defaultConnectString + ";" + _defaultConnectTimeout;
                     }
                 }
                 return _defaultConnectString;
