@@ -756,14 +756,14 @@ where sheet_no =@sheet_no
 ";
                     break;
                 case "UpJiCiApprovedSheet":
-                    sqlText = $@"
+                    sqlText = @"
 update t_rm_vip_stored set
 cust_name=@cust_name,valid_date=@valid_date
 where sheet_no =@sheet_no
 ";
                     break;
                 case "ApproveJiCiSheet":
-                    sqlText = $@"
+                    sqlText = @"
 update t_rm_vip_stored 
 set confirm_man=@confirm_man,approve_date=@approve_date,approve_flag=@approve_flag,other=@other
 where approve_flag='0' and sheet_no=@sheet_no
@@ -1006,7 +1006,7 @@ END
             connString = connString.Replace("master", item.sys_var_value.Trim());
             using (EvmetorDbContext db = new EvmetorDbContext(connString))
             {
-                if(!System.IO.File.Exists(path))
+                if(!File.Exists(path))
                 {
                     throw new FileNotFoundException($"未找到文件{path}");
                 }
@@ -1024,7 +1024,7 @@ END
             string singleSql = "";
             try
             {
-                using (StreamReader sr = new StreamReader(sqlFilePath, encoding: System.Text.Encoding.UTF8))
+                using (StreamReader sr = new StreamReader(sqlFilePath, encoding: Encoding.UTF8))
                 {
                     List<string> sqls = new List<string>();
                     string bufferLine;
